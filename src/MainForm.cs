@@ -136,7 +136,7 @@ namespace DiningManagerKt
             {
                 // Extending an expired password is attempted only when the DLL version check
                 // passed.
-                if ((DiningManager.IS_API_VALID))
+                if (DiningManager.IS_API_VALID)
                 {
                     axKTPCBizX1.PasswdExpiredExtend ();
                 }
@@ -307,7 +307,7 @@ namespace DiningManagerKt
             }
         }
 
-        private async void axKTPCBizX1_EventChangePasswd(object _, _IKTPCBizXEvents_EventChangePasswdEvent e)
+        private async void axKTPCBizX1_EventChangePasswd(object sender, _IKTPCBizXEvents_EventChangePasswdEvent e)
         {
             KTHttpClient.Log("Password changed");
 
