@@ -31,12 +31,12 @@ namespace DiningManagerKt
             {
                 // The recipient must be registered first; sending happens only when that returns
                 // 200. The recipient is trimmed, the sender number is passed as typed.
-                int validSetRecvCallAdress = bizX.SetRecvPhone(txtReceiverPhoneNo.Text.Trim());
+                int recvPhoneStatus = bizX.SetRecvPhone(txtReceiverPhoneNo.Text.Trim());
 
-                if (validSetRecvCallAdress != 200)
+                if (recvPhoneStatus != 200)
                 {
                     System.Windows.Forms.MessageBox.Show(
-                    string.Format("Error:{0}\n전화번호가 유효하지 않습니다", validSetRecvCallAdress)
+                    string.Format("Error:{0}\n전화번호가 유효하지 않습니다", recvPhoneStatus)
                 );
                 }
                 else
