@@ -280,15 +280,14 @@ namespace DiningManagerKt
                 result = e.sResult
             };
 
-            System.Net.Http.HttpResponseMessage responseMessage = null;
             // Result "201" goes to the make API; every other result, including unknown ones, goes
             // to the hang-up API.
             if (e.sResult.Equals("201"))
             {
-                responseMessage = httpClient.MakeCallAsync(makeApi, call);
+                httpClient.MakeCallAsync(makeApi, call);
             } else
             {
-                responseMessage = httpClient.HangUpCallAsync(hangupApi, call);
+                httpClient.HangUpCallAsync(hangupApi, call);
             }
             
         }

@@ -230,9 +230,6 @@ namespace DiningManagerKt
             {
                 KTHttpClient.Log("Checking for DiningManagerKt update");
 
-                string currentExe = System.Reflection.Assembly.GetEntryAssembly().Location;
-                string executePath = Directory.GetParent(currentExe).FullName;
-
                 UpdaterOfSelf.UpdateUpdater();
                 UpdaterOfSelf.UpdateApp();
             }
