@@ -274,7 +274,7 @@ namespace DiningManagerKt
             Call call = new Call
             {
                 caller = e.sCaller,
-                callee = e.sCallee,
+                callee = callee,
                 clSeq = e.sClSeqno,
                 miSeq = e.sMiSeqno,
                 result = e.sResult

@@ -39,7 +39,7 @@ namespace DiningManagerKt.Tests
                     Host.Send(line, "CID 01011112222 0212345678 7 8 201");
                     string make = Host.Next(rest.Requests, r => r.StartsWith("POST"));
                     Assert.StartsWith("POST /call/make ", make);
-                    Assert.Contains("\"caller\":\"01011112222\",\"callee\":\"0212345678\",\"clSeq\":\"7\",\"miSeq\":\"8\",\"result\":\"201\"", make);
+                    Assert.Contains("\"caller\":\"01011112222\",\"callee\":\"15881234\",\"clSeq\":\"7\",\"miSeq\":\"8\",\"result\":\"201\"", make);
                     Host.Next(log, l => l.Contains("TelNum:0212345678, TelnumPrt:15881234"));
 
                     Host.Send(line, "CID 01011112222 0212345678 7 9 202");
